@@ -1,0 +1,73 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.ServiceProcess;
+using System.Threading;
+
+namespace TakeawayRestart
+{
+    public class Program
+    {
+        static void Main(string[] args)
+        {
+            try
+            {
+                if (args.Length != 0)
+                {
+                    // Expects one argument "service,program,folder"; fewer than three comma parts
+                    // throws and the empty catch ends the run silently.
+                    var argsPars = args[0].Split(',');
+                    var serverName = argsPars[0];
+                    var exeName = argsPars[1];
+                    var exePath = argsPars[2];
+
+                    // SingleOrDefault yields null when no service has that exact, case-sensitive
+                    // name, so an absent service skips the stop but sc delete still runs.
+                    var service = ServiceController.GetServices().Where(s => s.ServiceName.Equals(serverName)).SingleOrDefault();
+                    if (service != null)
+                    {
+                        if (service.Status == ServiceControllerStatus.Running)
+                        {
+                            // Stop only requests the stop and does not wait for Stopped.
+                            service.Stop();
+                        }
+                    }
+
+                    using (var process = new Process())
+                    {
+                        process.StartInfo.FileName = @"C:\Windows\System32\sc.exe";
+                        // Quotes are removed so the name stays one argument to sc.
+                        process.StartInfo.Arguments = "delete \"" + serverName.Replace("\"", "") + "\"";
+                        process.StartInfo.UseShellExecute = false;
+                        process.StartInfo.RedirectStandardOutput = true;
+                        process.StartInfo.RedirectStandardError = true;
+                        process.StartInfo.CreateNoWindow = true;
+                        process.Start();
+                        process.WaitForExit();
+                        process.Close();
+                    }
+
+
+                    var processes = Process.GetProcesses();
+
+                    foreach (var pros in processes)
+                    {
+                        // Names are compared case-insensitively and without the ".exe" extension,
+                        // which ProcessName omits.
+                        if (pros.ProcessName.ToUpper() == exeName.ToUpper())
+                        {
+                            pros.Kill();
+                        }
+                    }
+
+                    // The three-second pause gives killed copies time to exit before the restart.
+                    Thread.Sleep(3000);
+
+                    Process.Start(exePath + "\\" + exeName + ".exe");
+                    Environment.Exit(0);
+                }
+            }
+            catch { }
+        }
+    }
+}
