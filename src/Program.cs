@@ -35,7 +35,7 @@ namespace TakeawayRestart
 
                     using (var process = new Process())
                     {
-                        process.StartInfo.FileName = @"C:\Windows\System32\sc.exe";
+                        process.StartInfo.FileName = System.IO.Path.Combine(Environment.SystemDirectory, "sc.exe");
                         // Quotes are removed so the name stays one argument to sc.
                         process.StartInfo.Arguments = "delete \"" + serverName.Replace("\"", "") + "\"";
                         process.StartInfo.UseShellExecute = false;
