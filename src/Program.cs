@@ -15,7 +15,7 @@ namespace TakeawayRestart
                 if (args.Length != 0)
                 {
                     // Expects one argument "service,program,folder"; fewer than three comma parts
-                    // throws and the empty catch ends the run silently.
+                    // throws, and the catch reports it and exits with 1.
                     var argsPars = args[0].Split(',');
                     var serverName = argsPars[0];
                     var exeName = argsPars[1];
@@ -67,7 +67,11 @@ namespace TakeawayRestart
                     Environment.Exit(0);
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine(ex.Message);
+                Environment.Exit(1);
+            }
         }
     }
 }

@@ -35,7 +35,7 @@ check() {
 run "TakeawaySvc,Takeaway,$dir"
 check restart '[ $code = 0 ] && [ ! -e "$SERVICES/TakeawaySvc" ] && grep -qx Running "$SERVICES/Other" && ! alive $old && [ -n "$new" ]'
 run "TakeawaySvc,Takeaway"
-check "malformed argument" 'grep -qx Running "$SERVICES/TakeawaySvc" && alive $old && [ -z "$new" ]'
+check "malformed argument" '[ $code = 1 ] && grep -qx Running "$SERVICES/TakeawaySvc" && alive $old && [ -z "$new" ]'
 run "Missing,Takeaway,$dir"
 check "missing service" '! alive $old && [ -n "$new" ] && grep -qx Running "$SERVICES/TakeawaySvc"'
 
