@@ -16,10 +16,10 @@ namespace TakeawayRestart
                 {
                     // Expects one argument "service,program,folder"; fewer than three comma parts
                     // throws, and the catch reports it and exits with 1.
-                    var argsPars = args[0].Split(',');
-                    var serverName = argsPars[0];
-                    var exeName = argsPars[1];
-                    var exePath = argsPars[2];
+                    var argParts = args[0].Split(',');
+                    var serverName = argParts[0];
+                    var exeName = argParts[1];
+                    var exePath = argParts[2];
 
                     // SingleOrDefault yields null when no service has that exact, case-sensitive
                     // name, so an absent service skips the stop but sc delete still runs.
@@ -50,13 +50,13 @@ namespace TakeawayRestart
 
                     var processes = Process.GetProcesses();
 
-                    foreach (var pros in processes)
+                    foreach (var runningProcess in processes)
                     {
                         // Names are compared case-insensitively and without the ".exe" extension,
                         // which ProcessName omits.
-                        if (pros.ProcessName.ToUpper() == exeName.ToUpper())
+                        if (runningProcess.ProcessName.ToUpper() == exeName.ToUpper())
                         {
-                            pros.Kill();
+                            runningProcess.Kill();
                         }
                     }
 
