@@ -17,13 +17,13 @@ namespace TakeawayRestart
                     // Expects one argument "service,program,folder"; fewer than three comma parts
                     // throws, and the catch reports it and exits with 1.
                     var argParts = args[0].Split(',');
-                    var serverName = argParts[0];
+                    var serviceName = argParts[0];
                     var exeName = argParts[1];
                     var exePath = argParts[2];
 
                     // SingleOrDefault yields null when no service has that exact, case-sensitive
                     // name, so an absent service skips the stop but sc delete still runs.
-                    var service = ServiceController.GetServices().Where(s => s.ServiceName.Equals(serverName)).SingleOrDefault();
+                    var service = ServiceController.GetServices().Where(s => s.ServiceName.Equals(serviceName)).SingleOrDefault();
                     if (service != null)
                     {
                         if (service.Status == ServiceControllerStatus.Running)
@@ -37,7 +37,7 @@ namespace TakeawayRestart
                     {
                         process.StartInfo.FileName = System.IO.Path.Combine(Environment.SystemDirectory, "sc.exe");
                         // Quotes are removed so the name stays one argument to sc.
-                        process.StartInfo.Arguments = "delete \"" + serverName.Replace("\"", "") + "\"";
+                        process.StartInfo.Arguments = "delete \"" + serviceName.Replace("\"", "") + "\"";
                         process.StartInfo.UseShellExecute = false;
                         process.StartInfo.RedirectStandardOutput = true;
                         process.StartInfo.RedirectStandardError = true;
