@@ -47,10 +47,7 @@ namespace TakeawayRestart
                         process.Close();
                     }
 
-
-                    var processes = Process.GetProcesses();
-
-                    foreach (var runningProcess in processes)
+                    foreach (var runningProcess in Process.GetProcesses())
                     {
                         // Names are compared case-insensitively and without the ".exe" extension,
                         // which ProcessName omits.
